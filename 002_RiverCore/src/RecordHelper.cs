@@ -149,8 +149,11 @@ namespace River.Core
         /// </summary>
         public static void DecodingContine()
         {
-            //Interlocked重置为100.
-            Interlocked.Exchange(ref _pushingWatingTime, 100);
+            //Interlocked重置为100; a countdown that has run out is started again.
+            if (Interlocked.Exchange(ref _pushingWatingTime, 100) <= 0)
+            {
+                new Thread(RecordWatingTime) { IsBackground = true }.Start();
+            }
         }
 
         /// <summary>

@@ -73,7 +73,7 @@ namespace Sunny.UI
             waitForm = new Form { Text = Text, Size = new Size(360, 120), ShowInTaskbar = false, StartPosition = FormStartPosition.CenterScreen, FormBorderStyle = FormBorderStyle.FixedToolWindow };
             waitForm.Controls.Add(waitLabel);
             waitForm.Show(this);
-            waitForm.Refresh();
+            Application.DoEvents();
         }
 
         public void SetWaitFormDescription(string description)
@@ -81,7 +81,7 @@ namespace Sunny.UI
             if (waitForm != null)
             {
                 waitLabel.Text = description;
-                waitForm.Refresh();
+                Application.DoEvents();
             }
         }
 

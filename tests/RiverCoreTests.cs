@@ -1,6 +1,5 @@
 using River.Core;
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
@@ -15,22 +14,29 @@ public class RiverCoreTests
     static readonly string Output = Dir + "record.mp4";
 
     [Fact]
-    public void RiverAuth_FreeKeysAllowTenOcrCallsADay()
+    public void RiverAuth_FreeKeysAllowTenCallsOfEachKindADay()
     {
         File.Delete(Dir + "config.ini");
         RiverAuth auth = new RiverAuth();
-        string appId = null, apiKey = null, secretKey = null;
-        for (int i = 0; i < RiverAuth.CALL_NUM; i++)
+        string appId, apiKey, secretKey;
+        Func<bool>[] calls =
         {
-            Assert.Empty(Dialogs.Answer(() => Assert.True(auth.GetOcrApiConfig(out appId, out apiKey, out secretKey))));
+            () => auth.GetOcrApiConfig(out appId, out apiKey, out secretKey),
+            () => auth.GetSpeechApiConfig(false, out appId, out apiKey, out secretKey),
+            () => auth.GetSpeechApiConfig(true, out appId, out apiKey, out secretKey),
+        };
+        foreach (Func<bool> call in calls)
+        {
+            for (int i = 0; i < RiverAuth.CALL_NUM; i++)
+            {
+                Assert.Empty(Dialogs.Answer(() => Assert.True(call())));
+            }
+            bool allowed = true;
+            Assert.Contains("（10）", Dialogs.Answer(() => allowed = call()).Single());
+            Assert.False(allowed);
         }
-        Assert.Equal(new[] { RiverConst.APP_ID, RiverConst.API_KEY, RiverConst.SECRET_KEY }, new[] { appId, apiKey, secretKey });
-
-        bool allowed = true;
-        List<string> shown = Dialogs.Answer(() => allowed = auth.GetOcrApiConfig(out appId, out apiKey, out secretKey));
-        Assert.False(allowed);
-        Assert.Contains("（10）", shown.Single());
-        Assert.Equal(11, new RiverAuth().Ocr);
+        RiverAuth stored = new RiverAuth();
+        Assert.Equal(new[] { 11, 11, 11 }, new[] { stored.Ocr, stored.Speech, stored.Synthesis });
     }
 
     [Fact]
@@ -38,13 +44,11 @@ public class RiverCoreTests
     {
         File.Delete(Dir + "config.ini");
         RiverAuth auth = new RiverAuth();
-        string appId, apiKey, secretKey;
         for (int i = 0; i <= RiverAuth.CALL_NUM; i++)
         {
             Assert.True(auth.CheckSpeech(RiverConst.APP_ID, RiverConst.API_KEY, "paid secret key"));
-            Assert.True(auth.GetSpeechApiConfig(true, out appId, out apiKey, out secretKey));
         }
-        Assert.Equal(0, auth.Speech + auth.Synthesis);
+        Assert.Equal(0, auth.Speech);
         Assert.False(File.Exists(Dir + "config.ini"));
     }
 

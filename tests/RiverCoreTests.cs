@@ -159,6 +159,32 @@ public class RiverCoreTests
         Assert.DoesNotContain("off " + mark, log + error);
     }
 
+    /// <summary>
+    /// Logs the first message while the given file is held by another writer, then the second.
+    /// </summary>
+    static void LogWhileHeld(string file, Action first, Action second)
+    {
+        Directory.CreateDirectory(Path.GetDirectoryName(file));
+        using (new FileStream(file, FileMode.Append, FileAccess.Write, FileShare.None))
+        {
+            first();
+            Thread.Sleep(2500);
+            second();
+            Thread.Sleep(2500);
+        }
+    }
+
+    [Fact]
+    public void LogHelper_AFileThatCannotBeWrittenStopsNeitherLog()
+    {
+        string day = Dir + "log/" + DateTime.Now.ToString("yyyy-MM-dd");
+        string mark = Guid.NewGuid().ToString();
+        LogWhileHeld(day + ".log", () => LogHelper.LogInfo("held"), () => LogHelper.LogError(mark));
+        Assert.Contains(mark, File.ReadAllText(day + ".error"));
+        LogWhileHeld(day + ".error", () => LogHelper.LogError("held"), () => LogHelper.LogInfo(mark));
+        Assert.Contains(mark, File.ReadAllText(day + ".log"));
+    }
+
     [Fact]
     public void MsgUtil_ShowsTheTextAndAnswersWithTheButtonPressed()
     {

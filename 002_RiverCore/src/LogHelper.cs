@@ -167,18 +167,19 @@ namespace River.Core
                     {
                         // _loglock serialises writing, size checks and backups between the info
                         // and error threads.
-                        Monitor.Enter(_loglock);
-                        if (!System.IO.Directory.Exists(_logdir))
+                        lock (_loglock)
                         {
-                            System.IO.Directory.CreateDirectory(_logdir);
+                            if (!System.IO.Directory.Exists(_logdir))
+                            {
+                                System.IO.Directory.CreateDirectory(_logdir);
+                            }
+                            using (System.IO.StreamWriter logStream = new System.IO.StreamWriter(strPath, true))
+                            {
+                                logStream.WriteLine(sbMsgs.ToString());
+                                logStream.Close();
+                                logStream.Dispose();
+                            }
                         }
-                        using (System.IO.StreamWriter logStream = new System.IO.StreamWriter(strPath, true))
-                        {
-                            logStream.WriteLine(sbMsgs.ToString());
-                            logStream.Close();
-                            logStream.Dispose();
-                        }
-                        Monitor.Exit(_loglock);
 
                         //检测文件是否大于20M,是则备份
                         if (GetLogFileSize(strPath) > 20 * 1024)
@@ -218,18 +219,19 @@ namespace River.Core
 
                     if (!string.IsNullOrEmpty(sbMsgs.ToString()))
                     {
-                        Monitor.Enter(_loglock);
-                        if (!System.IO.Directory.Exists(_logdir))
+                        lock (_loglock)
                         {
-                            System.IO.Directory.CreateDirectory(_logdir);
+                            if (!System.IO.Directory.Exists(_logdir))
+                            {
+                                System.IO.Directory.CreateDirectory(_logdir);
+                            }
+                            using (System.IO.StreamWriter logStream = new System.IO.StreamWriter(strPath, true))
+                            {
+                                logStream.WriteLine(sbMsgs.ToString());
+                                logStream.Close();
+                                logStream.Dispose();
+                            }
                         }
-                        using (System.IO.StreamWriter logStream = new System.IO.StreamWriter(strPath, true))
-                        {
-                            logStream.WriteLine(sbMsgs.ToString());
-                            logStream.Close();
-                            logStream.Dispose();
-                        }
-                        Monitor.Exit(_loglock);
 
                         //检测文件是否大于20M,是则备份
                         if (GetLogFileSize(strPath) > 20 * 1024)
@@ -263,13 +265,14 @@ namespace River.Core
             {
                 if (System.IO.File.Exists(strFilePath))
                 {
-                    Monitor.Enter(_loglock);
-                    System.IO.FileStream logStream = new System.IO.FileStream(strFilePath, System.IO.FileMode.Open);
-                    // Integer division rounds down: 1023 bytes report 0 KB.
-                    lSize = (logStream.Length / 1024);
-                    logStream.Close();
-                    logStream.Dispose();
-                    Monitor.Exit(_loglock);
+                    lock (_loglock)
+                    {
+                        System.IO.FileStream logStream = new System.IO.FileStream(strFilePath, System.IO.FileMode.Open);
+                        // Integer division rounds down: 1023 bytes report 0 KB.
+                        lSize = (logStream.Length / 1024);
+                        logStream.Close();
+                        logStream.Dispose();
+                    }
                 }
             }
             catch (Exception ex)
@@ -289,20 +292,21 @@ namespace River.Core
             {
                 int ncount = 0;
                 string FilePath = "";
-                Monitor.Enter(_loglock);
-                // Picks the first unused number, e.g. "2024-…log.bak1.bak", then ".bak2.bak" if
-                // that exists, so older backups are never overwritten.
-                do
+                lock (_loglock)
                 {
-                    ncount++;
-                    FilePath = strFilePath + ".bak" + ncount + ".bak";
-                }
-                while (System.IO.File.Exists(FilePath));
+                    // Picks the first unused number, e.g. "2024-…log.bak1.bak", then ".bak2.bak" if
+                    // that exists, so older backups are never overwritten.
+                    do
+                    {
+                        ncount++;
+                        FilePath = strFilePath + ".bak" + ncount + ".bak";
+                    }
+                    while (System.IO.File.Exists(FilePath));
 
-                System.IO.File.Copy(strFilePath, FilePath);
-                // Deleting after the copy makes the next write start a fresh log.
-                System.IO.File.Delete(strFilePath);
-                Monitor.Exit(_loglock);
+                    System.IO.File.Copy(strFilePath, FilePath);
+                    // Deleting after the copy makes the next write start a fresh log.
+                    System.IO.File.Delete(strFilePath);
+                }
             }
             catch (Exception ex)
             {

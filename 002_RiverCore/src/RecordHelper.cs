@@ -36,18 +36,18 @@ namespace River.Core
         /// <param name="outFilePath"></param>
         public static void Start(string strUrl, string outFilePath)
         {
-            // An old file at the output path is removed first, so the recording always starts from
-            // an empty file.
-            if (File.Exists(outFilePath))
-            {
-                File.Delete(outFilePath);
-            }
             // A running recording is stopped first, with a one-second pause, because one shared
             // Process object is reused.
             if (_isRecording)
             {
                 Stop();
                 Thread.Sleep(1000);
+            }
+            // An old file at the output path is then removed, so the recording always starts from
+            // an empty file.
+            if (File.Exists(outFilePath))
+            {
+                File.Delete(outFilePath);
             }
             _isRecording = true;
             _outFilePath = outFilePath;

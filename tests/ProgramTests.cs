@@ -115,4 +115,14 @@ public class ProgramTests : IDisposable
             Assert.Equal(new[] { "您选择的图片不能被读取或文件类型不对！" }, Click(Page(extension == ".png" ? 0 : 1), file));
         }
     }
+
+    [Fact]
+    public void EmptySoundFile_ClosesTheWaitForm()
+    {
+        Service.Vip = true;
+        string file = TempFile(".wav");
+        File.WriteAllText(file, "");
+        Assert.Empty(Click(Page(1), file));
+        Assert.Null(Dialogs.Field(main, "waitForm"));
+    }
 }

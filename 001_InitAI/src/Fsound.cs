@@ -99,14 +99,15 @@ namespace Init.AI
 								var taskid = ulong.Parse(responsestr);
 								string res = string.Empty;
 								int progress = 10;
-								// Loop has no upper bound: it exits only on a "success" status or
-								// an exception, and blocks the UI thread one second per round.
+								// Polls once a second on the UI thread until the task reports
+								// success; a failed task, or one not done after about ten minutes,
+								// ends in the catch below.
 								while (true)
 								{
-									// Progress starts at 20 on the first round and keeps growing
-									// past 100 if polling takes more than nine rounds.
+									// Progress starts at 20 on the first round and is shown as at
+									// most 90% until the task is done.
 									progress += 10;
-									MainCLASS.UIForms.SetWaitFormDescription(Sunny.UI.UILocalize.SystemProcessing + progress + "%");
+									MainCLASS.UIForms.SetWaitFormDescription(Sunny.UI.UILocalize.SystemProcessing + Math.Min(progress, 90) + "%");
 									//其他得话接续轮询文件处理 ，查看是否完成
 									res = MainCLASS.HttpRequestHelper.HttpGetRequest(api + "pcsoundtotext/queryText?taskid=" + responsestr);
 									var soundRoot = MainCLASS.JsonHelper.JSONToObject<SoundRoot>(res);
@@ -129,11 +130,17 @@ namespace Init.AI
 										MainCLASS.UIForms.HideWaitForm();
 										break;
 									}
+									if (soundRoot.Data.StatusStr == "failed" || progress > 6000)
+									{
+										throw new InvalidOperationException(soundRoot.Data.StatusStr);
+									}
 									Thread.Sleep(1000);
 								}
 							}
 
 						}
+						// An empty file or an empty reply leaves nothing to wait for.
+						MainCLASS.UIForms.HideWaitForm();
 					}
 					catch (Exception ex)
 					{

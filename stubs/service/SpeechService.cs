@@ -111,9 +111,8 @@ namespace SpeechService
                     return id;
                 case "/pcsoundtotext/queryText":
                     Task<string> task = tasks[Regex.Match(url.Query, @"taskid=(\d+)").Groups[1].Value];
-                    // A failed task throws here and is answered with an error.
-                    string result = task.IsCompleted ? task.Result : null;
-                    return JsonConvert.SerializeObject(new { Data = new { StatusStr = task.IsCompleted ? "success" : "running", Result = result } });
+                    string result = task.Status == TaskStatus.RanToCompletion ? task.Result : null;
+                    return JsonConvert.SerializeObject(new { Data = new { StatusStr = !task.IsCompleted ? "running" : task.IsFaulted ? "failed" : "success", Result = result } });
                 default:
                     return null;
             }

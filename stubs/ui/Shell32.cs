@@ -29,9 +29,17 @@ namespace Shell32
         /// </summary>
         public string GetDetailsOf(object item, int column)
         {
-            using (TagLib.File file = TagLib.File.Create(((FolderItem)item).Path))
+            // A file that can't be read as audio has no length in its details, as on Windows.
+            try
             {
-                return "Length: " + file.Properties.Duration.ToString(@"hh\:mm\:ss");
+                using (TagLib.File file = TagLib.File.Create(((FolderItem)item).Path))
+                {
+                    return "Length: " + file.Properties.Duration.ToString(@"hh\:mm\:ss");
+                }
+            }
+            catch (TagLib.CorruptFileException)
+            {
+                return "";
             }
         }
     }

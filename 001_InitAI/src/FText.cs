@@ -56,11 +56,12 @@ namespace Init.AI
 						empUpLoadPictureFormat = tempStr[1];
 
 						// Image.FromFile keeps the file open while the image is in use by the
-						// preview.
+						// preview; the image shown before is released once it is replaced.
+						Image previous = PictureBoxYuanGongXiangPian.Image;
 						PictureBoxYuanGongXiangPian.Image = Image.FromFile(empUpLoadPictureRealPos);
+						previous?.Dispose();
 
 						string ClientBase64 = MainCLASS.base64.ImageToBase64(empUpLoadPictureRealPos); //如果路径是空判断照片是否转换成了Base64  
-						// On an empty base64 string the wait form is never hidden here.
 						if (ClientBase64 != "")
 						{
 							string postJson = "{\"base64\":\"" + ClientBase64 + "\"}";
@@ -70,15 +71,16 @@ namespace Init.AI
 							var Result =MainCLASS.JsonHelper.JSONToObject<Init.AI.Model.TenModel.Root>(responsestr);
 
 							var tables = Result.TextDetections;
+							textBox1.Text = "";
 							for (int i = 0; i < tables.Count; i++)
 							{
-								// Appends to earlier results, so text from previous recognitions
-								// stays in the box.
 								textBox1.Text += tables[i].DetectedText+"\r\n";
 							}
 
 							MainCLASS.UIForms.HideWaitForm();
 						}
+						// An empty base64 string leaves nothing to wait for.
+						MainCLASS.UIForms.HideWaitForm();
 					}
 					catch
 					{

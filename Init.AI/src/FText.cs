@@ -16,12 +16,12 @@ namespace Init.AI
 		private Sunny.UI.UIRichTextBox textBox1;
 		private PictureBox PictureBoxYuanGongXiangPian;
 		private PictureBox pictureBox8;
-		private OpenFileDialog openFileDialogEmpImage;
+		private OpenFileDialog openFileDialogImage;
 		public int UserId = 0;
 
 		private bool isUpLoadPicture = false;
-		private string empUpLoadPictureRealPos = "";
-		private string empUpLoadPictureFormat = "";
+		private string upLoadPictureRealPos = "";
+		private string upLoadPictureFormat = "";
 		private System.ComponentModel.IContainer components = null;
 		public FText(int userid)
 		{
@@ -35,33 +35,33 @@ namespace Init.AI
 			bool IsVip = MainCLASS.userInfo.isVip(UserId);
 			if (!IsVip)
 			{
-				var dlgResult = WinformControlLibraryExtension.MessageBoxExt.Show(this,
+				WinformControlLibraryExtension.MessageBoxExt.Show(this,
 					"您你还不是VIP，请购买VIP操作！", "错误信息", MessageBoxExtButtons.OK);
 				return;
 			}
 			try
 			{
-				openFileDialogEmpImage.Filter = "*.jpg|*.jpg|*.png|*.png|*.bmp|*.bmp|*.tiff|*.tiff";
-				if (openFileDialogEmpImage.ShowDialog() == DialogResult.OK)
+				openFileDialogImage.Filter = "*.jpg|*.jpg|*.png|*.png|*.bmp|*.bmp|*.tiff|*.tiff";
+				if (openFileDialogImage.ShowDialog() == DialogResult.OK)
 				{
 					MainCLASS.UIForms.ShowWaitForm("系统正在处理中，请稍候...");
 					MainCLASS.UIForms.SetWaitFormDescription(Sunny.UI.UILocalize.SystemProcessing + 50 + "%");
 					isUpLoadPicture = true;
 					try
 					{
-						empUpLoadPictureRealPos = openFileDialogEmpImage.FileName; //获取绝对路径
-						string[] tempStr = empUpLoadPictureRealPos.Split('.');//将1.jpg拆分开。jpg赋值给格式    1赋值给姓名
+						upLoadPictureRealPos = openFileDialogImage.FileName; //获取绝对路径
+						string[] tempStr = upLoadPictureRealPos.Split('.');//将1.jpg拆分开。jpg赋值给格式    1赋值给姓名
 						// Text after the first dot of the full path; a dot in a folder name gives
 						// the wrong value and no dot throws.
-						empUpLoadPictureFormat = tempStr[1];
+						upLoadPictureFormat = tempStr[1];
 
 						// Image.FromFile keeps the file open while the image is in use by the
 						// preview; the image shown before is released once it is replaced.
 						Image previous = PictureBoxYuanGongXiangPian.Image;
-						PictureBoxYuanGongXiangPian.Image = Image.FromFile(empUpLoadPictureRealPos);
+						PictureBoxYuanGongXiangPian.Image = Image.FromFile(upLoadPictureRealPos);
 						previous?.Dispose();
 
-						string ClientBase64 = MainCLASS.base64.ImageToBase64(empUpLoadPictureRealPos); //如果路径是空判断照片是否转换成了Base64  
+						string ClientBase64 = MainCLASS.base64.ImageToBase64(upLoadPictureRealPos); //如果路径是空判断照片是否转换成了Base64  
 						if (ClientBase64 != "")
 						{
 							string postJson = "{\"base64\":\"" + ClientBase64 + "\"}";
@@ -85,7 +85,7 @@ namespace Init.AI
 					catch
 					{
 						MainCLASS.UIForms.HideWaitForm();
-						var dlgResult = WinformControlLibraryExtension.MessageBoxExt.Show(this, 
+						WinformControlLibraryExtension.MessageBoxExt.Show(this, 
 							"您选择的图片不能被读取或文件类型不对！", "错误信息", MessageBoxExtButtons.OK);
 					}
 
@@ -94,7 +94,7 @@ namespace Init.AI
 			}
 			catch (Exception)
 			{
-				var dlgResult = WinformControlLibraryExtension.MessageBoxExt.Show(this, 
+				WinformControlLibraryExtension.MessageBoxExt.Show(this, 
 					"您选择的图片不能被读取或文件类型不对！", "错误信息", MessageBoxExtButtons.OK);
 			}
 		}
@@ -113,7 +113,7 @@ namespace Init.AI
 			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(FText));
 			uiPanel1 = new Sunny.UI.UIPanel();
 			textBox1 = new Sunny.UI.UIRichTextBox();
-			openFileDialogEmpImage = new OpenFileDialog();
+			openFileDialogImage = new OpenFileDialog();
 			PictureBoxYuanGongXiangPian = new PictureBox();
 			pictureBox8 = new PictureBox();
 			uiPanel1.SuspendLayout();
@@ -158,9 +158,9 @@ namespace Init.AI
 			textBox1.TextAlignment = ContentAlignment.MiddleCenter;
 			textBox1.WordWrap = true;
 			// 
-			// openFileDialogEmpImage
+			// openFileDialogImage
 			// 
-			openFileDialogEmpImage.FileName = "openFileDialog1";
+			openFileDialogImage.FileName = "openFileDialog1";
 			// 
 			// PictureBoxYuanGongXiangPian
 			// 

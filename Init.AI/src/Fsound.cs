@@ -19,7 +19,7 @@ namespace Init.AI
 		private Sunny.UI.UIPanel uiPanel1;
 		private Sunny.UI.UIRichTextBox txtcontent;
 		private PictureBox pictureBox8;
-		private OpenFileDialog openFileDialogEmpImage;
+		private OpenFileDialog openFileDialogSound;
 		private Sunny.UI.UIPanel uiPanel2;
 		private Label label8;
 		private Label label7;
@@ -30,9 +30,9 @@ namespace Init.AI
 		private Label lbltime;
 		public int UserId = 0;
 
-		private bool isUpLoadPicture = false;
-		private string empUpLoadPictureRealPos = "";
-		private string empUpLoadPictureFormat = "";
+		private bool isUpLoadSound = false;
+		private string upLoadSoundRealPos = "";
+		private string upLoadSoundFormat = "";
 		private string api = "http://api.speechservice.example/";
 		private System.ComponentModel.IContainer components = null;
 		public Fsound(int userid)
@@ -46,29 +46,29 @@ namespace Init.AI
 			bool IsVip = MainCLASS.userInfo.isVip(UserId);
 			if (!IsVip)
 			{
-				var dlgResult = WinformControlLibraryExtension.MessageBoxExt.Show(this, 
+				WinformControlLibraryExtension.MessageBoxExt.Show(this, 
 					"您还不是VIP，请购买VIP操作！", "错误信息", MessageBoxExtButtons.OK);
 				return;
 			}
 			try
 			{
-				openFileDialogEmpImage.Filter = "*.mp3|*.mp3|*.wav|*.wav|*.wma|*.wma";
-				if (openFileDialogEmpImage.ShowDialog() == DialogResult.OK)
+				openFileDialogSound.Filter = "*.mp3|*.mp3|*.wav|*.wav|*.wma|*.wma";
+				if (openFileDialogSound.ShowDialog() == DialogResult.OK)
 				{
 
-					isUpLoadPicture = true;
+					isUpLoadSound = true;
 
 					try
 					{
 						MainCLASS.UIForms.ShowWaitForm("系统正在处理中，请稍候...");
-						empUpLoadPictureRealPos = openFileDialogEmpImage.FileName; //获取绝对路径
-						string[] tempStr = empUpLoadPictureRealPos.Split('.');//将1.jpg拆分开。jpg赋值给格式    1赋值给姓名
+						upLoadSoundRealPos = openFileDialogSound.FileName; //获取绝对路径
+						string[] tempStr = upLoadSoundRealPos.Split('.');//将1.jpg拆分开。jpg赋值给格式    1赋值给姓名
 						// Takes the text after the first dot of the whole path, so a dot in a
 						// folder name yields the wrong part; a path with no dot throws here.
-						empUpLoadPictureFormat = tempStr[1];
+						upLoadSoundFormat = tempStr[1];
 
 
-						var fileFullName = empUpLoadPictureRealPos;
+						var fileFullName = upLoadSoundRealPos;
 						var filePath = Path.GetDirectoryName(fileFullName);//路径
 						var fileName = Path.GetFileName(fileFullName);//带拓展名
 						FileInfo f = new FileInfo(fileFullName);
@@ -121,10 +121,10 @@ namespace Init.AI
 											// Keeps only text after the first ']' on each line; a
 											// line with no ']' or with ']' as its first character
 											// is dropped.
-											int lastindex = lstr[i].IndexOf(']');
-											if (lastindex > 0)
+											int index = lstr[i].IndexOf(']');
+											if (index > 0)
 											{
-												txtcontent.Text += lstr[i].Substring(lastindex + 1) + "\r\n";
+												txtcontent.Text += lstr[i].Substring(index + 1) + "\r\n";
 											}
 										}
 										MainCLASS.UIForms.HideWaitForm();
@@ -146,7 +146,7 @@ namespace Init.AI
 					{
 						MainCLASS.UIForms.HideWaitForm();
 						//显示错误信息
-						var dlgResult = WinformControlLibraryExtension.MessageBoxExt.Show(this, 
+						WinformControlLibraryExtension.MessageBoxExt.Show(this, 
 							"您选择的图片不能被读取或文件类型不对！", "提示", MessageBoxExtButtons.OK);
 					}
 
@@ -156,7 +156,7 @@ namespace Init.AI
 			catch (Exception ex)
 			{
 
-				var dlgResult = WinformControlLibraryExtension.MessageBoxExt.Show(this, 
+				WinformControlLibraryExtension.MessageBoxExt.Show(this, 
 					"程序出现异常！", "提示", MessageBoxExtButtons.OK);
 			}
 		}
@@ -189,7 +189,7 @@ namespace Init.AI
 			uiPanel1 = new Sunny.UI.UIPanel();
 			txtcontent = new Sunny.UI.UIRichTextBox();
 			pictureBox8 = new PictureBox();
-			openFileDialogEmpImage = new OpenFileDialog();
+			openFileDialogSound = new OpenFileDialog();
 			uiPanel2 = new Sunny.UI.UIPanel();
 			label8 = new Label();
 			label7 = new Label();
@@ -251,9 +251,9 @@ namespace Init.AI
 			pictureBox8.TabStop = false;
 			pictureBox8.Click += new EventHandler(pictureBox8_Click);
 			// 
-			// openFileDialogEmpImage
+			// openFileDialogSound
 			// 
-			openFileDialogEmpImage.FileName = "openFileDialog1";
+			openFileDialogSound.FileName = "openFileDialog1";
 			// 
 			// uiPanel2
 			// 

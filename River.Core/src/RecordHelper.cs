@@ -166,7 +166,7 @@ namespace River.Core
             {
                 // Matches every process named ffmpeg, including ones this class did not start, and
                 // sends each one Ctrl+C.
-                if (ARRprocess[i].ProcessName.ToString().ToLower() == "ffmpeg")//获得进程名
+                if (ARRprocess[i].ProcessName.ToLower() == "ffmpeg")//获得进程名
                 {
                     WindowsAPI.AttachConsole(ARRprocess[i].Id);
                     WindowsAPI.SetConsoleCtrlHandler(IntPtr.Zero, true);
